@@ -76,8 +76,9 @@ public static class Scene {
 		obj.transform.localScale = new Vector3( _scale, _scale, 1f );
 		if( _layer != null ) {
 			obj.layer = LayerMask.NameToLayer( _layer );
-			obj.AddComponent<SpriteRenderer>().material = new Material( (Shader)null );
-			obj.GetComponent<SpriteRenderer>().sprite = new Sprite { name = _name };
+			SpriteRenderer rend = obj.AddComponent<SpriteRenderer>();
+			rend.material = new Material( (Shader)null );
+			rend.sprite = new Sprite { name = _name };
 		}
 		return obj;
 	}
@@ -126,11 +127,12 @@ public static class Scene {
 	}
 
 	private static void show() {
+		Camera cam = Camera.main;
 		foreach( GameObject obj in GameObject.scene.Where( o => o.activeInHierarchy ) ) {
 			string line = obj.name+" pos="+obj.transform.position;
 			SpriteRenderer rend = obj.GetComponent<SpriteRenderer>();
 			if( rend != null ) {
-				Vector3 size = Camera.main.WorldToScreenPoint( obj.transform.position+new Vector3( obj.transform.localScale.x, obj.transform.localScale.y, 0f ) )-Camera.main.WorldToScreenPoint( obj.transform.position );
+				Vector3 size = cam.WorldToScreenPoint( obj.transform.position+new Vector3( obj.transform.localScale.x, obj.transform.localScale.y, 0f ) )-cam.WorldToScreenPoint( obj.transform.position );
 				line += $" size={size.x:F0}x{size.y:F0}"+( rend.enabled ? " " : " hidden " )+rend.material+" sprite="+rend.sprite.name;
 			}
 			GUIText text = obj.GetComponent<GUIText>();

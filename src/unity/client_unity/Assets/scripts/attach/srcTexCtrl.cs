@@ -17,7 +17,6 @@ public class srcTexCtrl : MonoBehaviour {
 	}
 	private void SM_setSrcImgTex( Texture2D _tex ) {
 		mImgTex = _tex;
-		SM_changeMode( mMode );
 	}
 	private void SM_changeMode( MODE _mode ) {
 		mMode = _mode;
