@@ -10,7 +10,7 @@ public class webCamS : MonoBehaviour {
 	private int mCamDevId;
 	private bool mIsPause;
 	private bool mIsPauseOld;
-	private bool mPauseReady;
+	private bool mPauseBusy;
 	private Texture2D mPauseBuf;
 
 	public bool isFacing {
@@ -78,10 +78,10 @@ public class webCamS : MonoBehaviour {
 	}
 	
 	private System.Collections.IEnumerator pauseCo( bool _isPause ) {
-		while( mPauseReady ) {
+		while( mPauseBusy ) {
 			yield return null;
 		}
-		mPauseReady = true;
+		mPauseBusy = true;
 		if( _isPause ) {
 			yield return new WaitForEndOfFrame();
 			mPauseBuf.SetPixels32( mWebCamTex.GetPixels32() );
@@ -96,7 +96,7 @@ public class webCamS : MonoBehaviour {
 			srcTexCtrlObj.SendMessage( "SM_setSrcWebCamTex", mWebCamTex );
 			srcTexCtrlObj.SendMessage( "SM_changeMode", srcTexCtrl.MODE.WEBCAM );
 		}
-		mPauseReady = false;
+		mPauseBusy = false;
 	}
 
 	private void SM_camFlip() {
@@ -106,6 +106,6 @@ public class webCamS : MonoBehaviour {
 		}
 	}
 	private void SM_setPause( bool _isPause ) {
-		mIsPause = _isPause;;
+		mIsPause = _isPause;
 	}
 }
