@@ -126,20 +126,20 @@ public class uiControl : MonoBehaviour {
 		return ( mSys.mw.hitTargetOld == _obj && mSys.mw.dragTargetOld == _obj );
 	}
 
-	private Color setPickedCol( Vector2 _cood ) {
+	private Color getPickedCol( Vector2 _coord ) {
 		Color retCol = Color.clear;
 		if( mainTexObj != null && mainTexObj.renderer != null && mainTexObj.renderer.material != null ) {
-			Texture mTex = mainTexObj.renderer.material.mainTexture;
-			if( mTex != null ) {
-				int x = (int)(_cood.x*mTex.width);
-				int y = (int)(_cood.y*mTex.height);
-				WebCamTexture mWebCamTex = mainTexObj.renderer.material.mainTexture as WebCamTexture;
-				if( mWebCamTex != null ) {
-					retCol = mWebCamTex.GetPixel( x, y );
+			Texture tex = mainTexObj.renderer.material.mainTexture;
+			if( tex != null ) {
+				int x = (int)(_coord.x*tex.width);
+				int y = (int)(_coord.y*tex.height);
+				WebCamTexture webCamTex = mainTexObj.renderer.material.mainTexture as WebCamTexture;
+				if( webCamTex != null ) {
+					retCol = webCamTex.GetPixel( x, y );
 				}
 				else {
-					Texture2D mTex2D = mainTexObj.renderer.material.mainTexture as Texture2D;
-					retCol = mTex2D.GetPixel( x, y );
+					Texture2D tex2D = mainTexObj.renderer.material.mainTexture as Texture2D;
+					retCol = tex2D.GetPixel( x, y );
 				}
 			}
 		}
@@ -156,13 +156,13 @@ public class uiControl : MonoBehaviour {
 			RaycastHit hit;
 			bool isHit = Physics.Raycast( ray, out hit, 100, layer );
 			if( isHit ) {
-				mPickedColor = setPickedCol( hit.textureCoord );
+				mPickedColor = getPickedCol( hit.textureCoord );
 				mPickedPos = hit.point;
 				isOK = true;
 			}
 		}
 		else {
-			mPickedColor = setPickedCol( mSys.mw.mouseHit.textureCoord );
+			mPickedColor = getPickedCol( mSys.mw.mouseHit.textureCoord );
 			mPickedPos = mSys.mw.mouseHit.point;
 			isOK = true;
 		}
