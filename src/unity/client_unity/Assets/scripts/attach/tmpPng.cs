@@ -21,9 +21,9 @@ public class tmpPng : MonoBehaviour {
 
 			Vector2 picPos = new Vector2( 0f, 0f );
 			Vector2 picSize = new Vector2( 1f, 1f );
-			Vector2 cPicePos = picPos + picSize*0.5f;
+			Vector2 cPicPos = picPos + picSize*0.5f;
 			Vector2 picWH = TmUtils.GetScaleOnGUI( mCam, mDefDist, picSize );
-			Vector3 fPicPos = TmUtils.GetPosOnGUI( mCam, mDefDist, cPicePos );
+			Vector3 fPicPos = TmUtils.GetPosOnGUI( mCam, mDefDist, cPicPos );
 			picObj.transform.position = fPicPos;
 			picObj.transform.localScale = new Vector3( picWH.x, picWH.y, 1f );
 			picObj.transform.rotation = mCam.transform.rotation;
