@@ -54,20 +54,20 @@ public class syntheticImg : MonoBehaviour {
 		}
 		mIsBusy = true;
 		yield return new WaitForEndOfFrame();
-		float aspM = (float)baseTex.width/(float)baseTex.height;
+		float aspM = (float)baseTex.width/baseTex.height;
 		float aspMUV = aspM;
-		Vector2 mainPO2 = new Vector2( (float)baseTex.width, (float)baseTex.height );
+		Vector2 mainPO2 = new Vector2( baseTex.width, baseTex.height );
 		mainPO2.x = (int)Mathf.Pow( 2f, Mathf.Floor( Mathf.Log( mainPO2.x-1f, 2f ) )+1f );
 		mainPO2.y = (int)Mathf.Pow( 2f, Mathf.Floor( Mathf.Log( mainPO2.y-1f, 2f ) )+1f );
 		aspMUV = mainPO2.x/mainPO2.y;
-		float aspO = (float)objTex.width/(float)objTex.height;
+		float aspO = (float)objTex.width/objTex.height;
 		if( aspMUV > aspO ) {
-			float cutOh = ( (float)objTex.height - (float)objTex.width/aspMUV )/(float)objTex.height;
+			float cutOh = ( objTex.height - objTex.width/aspMUV )/objTex.height;
 			mat.SetTextureScale( OBJ_STR, new Vector2( 1f, 1f - cutOh ) );
 			mat.SetTextureOffset( OBJ_STR, new Vector2( 0f, cutOh*0.5f ) );
 		}
 		else {
-			float cutOw = ( (float)objTex.width - (float)objTex.height*aspMUV )/(float)objTex.width;
+			float cutOw = ( objTex.width - objTex.height*aspMUV )/objTex.width;
 			mat.SetTextureScale( OBJ_STR, new Vector2( 1f - cutOw, 1f ) );
 			mat.SetTextureOffset( OBJ_STR, new Vector2( cutOw*0.5f, 0f ) );
 		}
